@@ -8,6 +8,7 @@ namespace TalriVia
 	/// </summary>
 	internal class Win32DateTime
 	{
+		public const bool TRUE = true;
 		[DllImport("Kernel32.dll")] 
 		public static extern bool SystemTimeToFileTime( ref SYSTEM_TIME st, ref FILE_TIME ft);
 

@@ -247,7 +247,7 @@ public class CAS {
 
 			case (int)CAS_TagDataType.DATE_TIME:
 				DateTime dateTime_utc;
-				DateTime.TryParse(UniversalTagData, null, System.Globalization.DateTimeStyles.AssumeUniversal, out dateTime_utc);
+				DateTime.TryParse(UniversalTagData, null, System.Globalization.DateTimeStyles.AssumeUniversal | System.Globalization.DateTimeStyles.AdjustToUniversal, out dateTime_utc);
 				return AddTag(Tl, Tag, dateTime_utc);
 
 			case (int)CAS_TagDataType.BASE64_BIN:

@@ -482,6 +482,10 @@ namespace TalriVia
 
         private void TopTitlePanel_Resize(object sender, System.EventArgs e)
         {
+            if (BannerPictureBox.Image == null)
+            {
+                return;
+            }
             int width = BannerPictureBox.Image.Width;
             // Right-aligns the banner with the same margin as the bold label's left edge: panel
             // Right 726, image width 25 and label Left 19 give Left 682.

@@ -452,9 +452,9 @@ namespace TalriVia
                 scan_sw.WriteLine("Operating System = " + get_HKLM_value(windows_nt_version_key, "ProductName", "?"));
                 scan_sw.WriteLine("Operating System Version = " + Environment.OSVersion.ToString());
                 scan_sw.WriteLine(".NET CLRVersion = " + Environment.Version.ToString());
-                // Takes the parent of the system directory, for example C:\Windows\System32
-                // becomes C:\Windows.
-                scan_sw.WriteLine("OS Windows Directory = " + Path.GetDirectoryName(Environment.SystemDirectory));
+                // The parent of the system directory, for example C:\Windows for C:\Windows\System32;
+                // empty on a host that has none (Mono on Linux, where the system directory is empty).
+                scan_sw.WriteLine("OS Windows Directory = " + Environment.GetFolderPath(Environment.SpecialFolder.Windows));
                 scan_sw.WriteLine("OS System Directory = " + Environment.SystemDirectory);
                 scan_sw.WriteLine("WOW64 = " + Program.umfu.cfg_wow64_process);
                 scan_sw.WriteLine("MachineName = " + Environment.MachineName);

@@ -284,7 +284,7 @@ namespace TalriVia
                                                      class_type.Assembly);
             foreach (FaxConnectorForExchangeUM_Strings fs in Enum.GetValues(class_type))
             {
-                FB_MSG msg = FB_MSG.read_and_deserialize_msg(rm, fs.ToString());
+                FB_RESOURCE_MSG msg = FB_MSG.read_and_deserialize_msg(rm, fs.ToString());
                 strings.Add(fs, msg.brief_str);
             }
         }

@@ -12,7 +12,6 @@ namespace TalriVia
     /// </summary>
     class FaxHardwareAdvanced : Form
     {
-        private System.ComponentModel.IContainer components = null;
         private Label InfoLabel;
         private Button MyOKButton;
         private Button MyCancelButton;
@@ -25,13 +24,6 @@ namespace TalriVia
         {
             InitializeComponent();
             this.Icon = icon;
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-                components.Dispose();
-            base.Dispose(disposing);
         }
 
         private void InitializeComponent()

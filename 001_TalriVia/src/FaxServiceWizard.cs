@@ -230,8 +230,6 @@ namespace TalriVia
             show_page(WIZARD_PAGE.License);
         }
 
-        internal WIZARD_PAGE current_page { get { return page; } }
-
         /// <summary>
         /// Shows one page and sets the buttons for it. Next is enabled on the e-mail page only while
         /// the settings control reports usable input.

@@ -115,7 +115,7 @@ namespace TalriVia
 
             foreach (string cfg_file in global_cfg.all_cfg_file_names)
             {
-                string log_file = Path.ChangeExtension(cfg_file, ".log.xml");
+                string log_file = LOADER_CLIENT.get_log_file_name(cfg_file);
                 if (!File.Exists(log_file))
                 {
                     continue;
@@ -132,13 +132,10 @@ namespace TalriVia
                     return new FB_ERROR(log_file + ": " + ex.Message);
                 }
 
-                foreach (XmlNode module in root.SelectNodes("Module"))
+                err_node = root.SelectSingleNode("Module[State='LoadFailure']");
+                if (err_node != null)
                 {
-                    if (XmlDoc.GetElementText(module, "State") == "LoadFailure")
-                    {
-                        err_node = module;
-                        return new FB_ERROR(XmlDoc.GetElementText(module, "FileName") + ": LoadFailure");
-                    }
+                    return new FB_ERROR(XmlDoc.GetElementText(err_node, "FileName") + ": LoadFailure");
                 }
                 string error = XmlDoc.GetElementText(root, "Error");
                 if (!String.IsNullOrEmpty(error))

@@ -1,5 +1,4 @@
 using System;
-using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -13,8 +12,6 @@ namespace TalriVia
     /// </summary>
     internal class InspectionWizard : Form
     {
-        private IContainer components;
-
         private Label IntroLabel;
 
         private Label NameLabel;
@@ -46,18 +43,6 @@ namespace TalriVia
         private bool running = false;
 
         private bool close_when_done = false;
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-            {
-                if (this.components != null)
-                {
-                    this.components.Dispose();
-                }
-            }
-            base.Dispose(disposing);
-        }
 
         private void InitializeComponent()
         {

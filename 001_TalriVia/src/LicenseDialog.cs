@@ -10,7 +10,6 @@ namespace TalriVia
     /// </summary>
     class LicenseDialog : Form
     {
-        private System.ComponentModel.IContainer components = null;
         private Label KeyLabel;
         private TextBox LicenseKeyTextBox;
         private Button MyOKButton;
@@ -26,13 +25,6 @@ namespace TalriVia
         public LicenseDialog()
         {
             InitializeComponent();
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-                components.Dispose();
-            base.Dispose(disposing);
         }
 
         private void InitializeComponent()

@@ -12,7 +12,6 @@ namespace TalriVia
     /// </summary>
     class SmtpClientUserControl : UserControl
     {
-        private System.ComponentModel.IContainer components = null;
         private GroupBox SmtpGroupBox;
         private Label InfoLabel;
         private Label ServerLabel;
@@ -35,13 +34,6 @@ namespace TalriVia
         public SmtpClientUserControl()
         {
             InitializeComponent();
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing && (components != null))
-                components.Dispose();
-            base.Dispose(disposing);
         }
 
         private void InitializeComponent()

@@ -32,7 +32,7 @@ namespace TalriVia
         /// variables in the rest are expanded too. Throws when the name is neither, leaving
         /// resolved unset.
         /// </summary>
-        public static bool get_SpecialFolder_path(string path, out string resolved)
+        public static void get_SpecialFolder_path(string path, out string resolved)
         {
             string result = path;
             int end;
@@ -56,7 +56,6 @@ namespace TalriVia
                 result = Path.Combine(folder, path.Substring(end + 1).TrimStart('\\', '/'));
             }
             resolved = Environment.ExpandEnvironmentVariables(result);
-            return true;
         }
     }
 }

@@ -8,12 +8,6 @@ namespace TalriVia
     /// </summary>
     static class XmlDoc
     {
-        private static XmlDocument owner_of(XmlNode node)
-        {
-            XmlDocument doc = node as XmlDocument;
-            return doc != null ? doc : node.OwnerDocument;
-        }
-
         public static XmlNode GetElement(XmlNode node, string xpath)
         {
             return node.SelectSingleNode(xpath);
@@ -43,7 +37,7 @@ namespace TalriVia
 
         public static XmlNode AddElement(XmlNode parent, string name)
         {
-            return parent.AppendChild(owner_of(parent).CreateElement(name));
+            return parent.AppendChild(parent.OwnerDocument.CreateElement(name));
         }
 
         /// <summary>
@@ -54,14 +48,14 @@ namespace TalriVia
             XmlNode n = AddElement(parent, name);
             if (!String.IsNullOrEmpty(text))
             {
-                n.AppendChild(owner_of(parent).CreateTextNode(text));
+                n.AppendChild(parent.OwnerDocument.CreateTextNode(text));
             }
             return n;
         }
 
         public static XmlAttribute AddAttribute(XmlNode node, string name, string value)
         {
-            XmlAttribute a = owner_of(node).CreateAttribute(name);
+            XmlAttribute a = node.OwnerDocument.CreateAttribute(name);
             a.Value = value;
             node.Attributes.Append(a);
             return a;

@@ -10,7 +10,6 @@ namespace TalriVia
     internal static class W32Event
     {
         internal const uint EVENT_MODIFY_STATE = 0x0002;
-        internal const uint WAIT_OBJECT_0 = 0;
 
         [DllImport("kernel32", SetLastError = true)]
         internal static extern int CreateEvent(IntPtr event_attributes, bool manual_reset, bool initial_state, string name);
@@ -20,9 +19,6 @@ namespace TalriVia
 
         [DllImport("kernel32", SetLastError = true)]
         internal static extern bool SetEvent(int handle);
-
-        [DllImport("kernel32", SetLastError = true)]
-        internal static extern bool ResetEvent(int handle);
 
         [DllImport("kernel32", SetLastError = true)]
         internal static extern uint WaitForSingleObject(int handle, uint milliseconds);

@@ -39,7 +39,6 @@ typedef struct TAGLIST {
 	int count, capacity;
 	struct TAGLIST *parent;      /* a section: the list it was taken from */
 	unsigned begin_serial;       /* and the serial of its BEGIN_SECTION there */
-	struct TAGLIST *next_live;
 } TAGLIST;
 
 typedef struct QUEUED {
@@ -58,7 +57,6 @@ typedef struct {
 } REGISTERED;
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
-static TAGLIST *live;
 static unsigned next_serial = 1;
 static REGISTERED *registry;
 static int registry_count, registry_capacity;
@@ -103,15 +101,6 @@ static int add_registered(const char *name, int id, int type)
 	return id;
 }
 
-/* the section tags are known from the start */
-static void known_tags(void)
-{
-	if (registry_count == 0) {
-		add_registered("BEGIN_SECTION", BEGIN_SECTION, TYPE_INT);
-		add_registered("END_SECTION", END_SECTION, TYPE_INT);
-	}
-}
-
 int CAS_RegisterTag(const char *name, int32_t type)
 {
 	REGISTERED *r;
@@ -119,7 +108,6 @@ int CAS_RegisterTag(const char *name, int32_t type)
 	if (!name || !*name)
 		return UNKNOWN_TAG;
 	pthread_mutex_lock(&lock);
-	known_tags();
 	if ((r = find_name(name)) != NULL)
 		id = r->id;
 	else if ((id = add_registered(name, next_tag_id, type)) != UNKNOWN_TAG)
@@ -135,7 +123,6 @@ int CAS_GetTagId(const char *name)
 	if (!name)
 		return id;
 	pthread_mutex_lock(&lock);
-	known_tags();
 	if ((r = find_name(name)) != NULL)
 		id = r->id;
 	pthread_mutex_unlock(&lock);
@@ -148,7 +135,6 @@ char *CAS_GetTagName(int id)
 	REGISTERED *r;
 	char *name;
 	pthread_mutex_lock(&lock);
-	known_tags();
 	r = find_id(id);
 	name = strdup(r ? r->name : "");
 	pthread_mutex_unlock(&lock);
@@ -160,7 +146,6 @@ int CAS_GetTagDataType(int id)
 	REGISTERED *r;
 	int type;
 	pthread_mutex_lock(&lock);
-	known_tags();
 	r = find_id(id);
 	type = r ? r->type : TYPE_UNKNOWN;
 	pthread_mutex_unlock(&lock);
@@ -171,25 +156,7 @@ int CAS_GetTagDataType(int id)
 
 static TAGLIST *new_list(void)
 {
-	TAGLIST *tl = calloc(1, sizeof *tl);
-	if (!tl)
-		return NULL;
-	pthread_mutex_lock(&lock);
-	tl->next_live = live;
-	live = tl;
-	pthread_mutex_unlock(&lock);
-	return tl;
-}
-
-static int is_live(const TAGLIST *tl)
-{
-	TAGLIST *p;
-	int found = 0;
-	pthread_mutex_lock(&lock);
-	for (p = live; p && !found; p = p->next_live)
-		found = p == tl;
-	pthread_mutex_unlock(&lock);
-	return found;
+	return calloc(1, sizeof(TAGLIST));
 }
 
 static int append(TAGLIST *tl, int id, int length, const void *data)
@@ -234,17 +201,7 @@ void *CAS_new(void)
 
 void CAS_delete(TAGLIST *tl)
 {
-	TAGLIST **p;
-	int found = 0;
-	pthread_mutex_lock(&lock);
-	for (p = &live; *p; p = &(*p)->next_live)
-		if (*p == tl) {
-			*p = tl->next_live;
-			found = 1;
-			break;
-		}
-	pthread_mutex_unlock(&lock);
-	if (found)
+	if (tl)
 		free_list(tl);
 }
 
@@ -332,7 +289,7 @@ int CAS_RemoveSection(TAGLIST *section, uint32_t flags)
 {
 	TAGLIST *tl;
 	int i, j, end, n;
-	if (!section || !(tl = section->parent) || !is_live(tl))
+	if (!section || !(tl = section->parent))
 		return 0;
 	for (i = 0; i < tl->count; i++)
 		if (!tl->tags[i].removed && tl->tags[i].serial == section->begin_serial)
@@ -442,10 +399,14 @@ int CAS_DumpTagList(TAGLIST *tl, void *callback, void *app_ptr)
 
 /* ---------------------------------------------------------------- startup and loopback server */
 
+/* the section tags are known from the start */
 void CAS_StartUp(void)
 {
 	pthread_mutex_lock(&lock);
-	known_tags();
+	if (registry_count == 0) {
+		add_registered("BEGIN_SECTION", BEGIN_SECTION, TYPE_INT);
+		add_registered("END_SECTION", END_SECTION, TYPE_INT);
+	}
 	pthread_mutex_unlock(&lock);
 }
 
@@ -501,25 +462,19 @@ TAGLIST *CAS_Send(INSTANCE *instance, TAGLIST *tl)
 	return copy_list(tl);
 }
 
-/* the oldest taglist sent and not yet read (its tags appended to tl when tl is given), or NULL */
+/* the oldest taglist sent and not yet read, or NULL (the wrapper passes no taglist to fill) */
 TAGLIST *CAS_Read(INSTANCE *instance, TAGLIST *tl)
 {
 	QUEUED *q;
 	TAGLIST *read;
-	int i;
+	(void)tl;
 	if (!instance || (q = instance->head) == NULL)
 		return NULL;
 	if ((instance->head = q->next) == NULL)
 		instance->tail = NULL;
 	read = q->tl;
 	free(q);
-	if (!tl)
-		return read;
-	for (i = 0; i < read->count; i++)
-		append(tl, read->tags[i].id, read->tags[i].length,
-		       read->tags[i].has_data ? read->tags[i].data : NULL);
-	CAS_delete(read);
-	return tl;
+	return read;
 }
 
 /* ---------------------------------------------------------------- binary taglist buffers */

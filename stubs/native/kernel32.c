@@ -7,7 +7,7 @@
  *   SystemTimeToFileTime, FileTimeToSystemTime, DosDateTimeToFileTime, FileTimeToDosDateTime
  *                                            -> the calendar conversions (FILETIME = 100 ns ticks
  *                                               since 1601-01-01 UTC; DOS date/time bit fields)
- *   CreateMutex, CreateEvent, OpenEvent, SetEvent, ResetEvent, WaitForSingleObject, CloseHandle
+ *   CreateMutex, CreateEvent, OpenEvent, SetEvent, WaitForSingleObject, CloseHandle
  *                                            -> named objects live in files under
  *                                               /tmp/talrivia-kernel32-<uid>/ mapped shared; every
  *                                               process holding a handle keeps a shared flock on the
@@ -494,7 +494,7 @@ int CloseHandle(intptr_t handle)
 	return 1;
 }
 
-static int set_state(intptr_t handle, int signalled)
+int SetEvent(intptr_t handle)
 {
 	K32_OBJECT *o = object_of(handle);
 	if (!o || o->kind != KIND_EVENT) {
@@ -502,21 +502,10 @@ static int set_state(intptr_t handle, int signalled)
 		return 0;
 	}
 	lock_object(o);
-	o->signalled = signalled;
-	if (signalled)
-		pthread_cond_broadcast(&o->cond);
+	o->signalled = 1;
+	pthread_cond_broadcast(&o->cond);
 	pthread_mutex_unlock(&o->lock);
 	return 1;
-}
-
-int SetEvent(intptr_t handle)
-{
-	return set_state(handle, 1);
-}
-
-int ResetEvent(intptr_t handle)
-{
-	return set_state(handle, 0);
 }
 
 uint32_t WaitForSingleObject(intptr_t handle, uint32_t ms)
@@ -561,41 +550,30 @@ uint32_t WaitForSingleObject(intptr_t handle, uint32_t ms)
 /* ---------------------------------------------------------------- system information */
 
 /*
- * OSVERSIONINFO(EX): dwOSVersionInfoSize tells the layout; 148/156 = char szCSDVersion[128] (what
- * Mono marshals for CharSet.Auto here), 276/284 = UTF-16 szCSDVersion[128]. The EX part follows.
+ * OSVERSIONINFOEX as the caller's CharSet.Auto marshals here (char szCSDVersion[128]): 156 bytes,
+ * which dwOSVersionInfoSize must give.
  */
 int GetVersionEx(void *info)
 {
 	static const char csd[] = "Service Pack 1";
 	unsigned char *p = info;
-	int32_t size, v[5];
-	size_t csd_size, i;
+	int32_t v[5];
 	uint16_t w[3];
 
-	if (!p)
-		return 0;
-	memcpy(&size, p, 4);
-	if (size == 148 || size == 156)
-		csd_size = 128;
-	else if (size == 276 || size == 284)
-		csd_size = 256;
-	else {
+	if (!p || *(int32_t *)p != 156) {
 		errno = 122; /* ERROR_INSUFFICIENT_BUFFER */
 		return 0;
 	}
-	v[0] = size; v[1] = 6; v[2] = 1; v[3] = 7601; v[4] = 2; /* VER_PLATFORM_WIN32_NT */
+	v[0] = 156; v[1] = 6; v[2] = 1; v[3] = 7601; v[4] = 2; /* VER_PLATFORM_WIN32_NT */
 	memcpy(p, v, sizeof v);
 	p += sizeof v;
-	memset(p, 0, csd_size);
-	for (i = 0; i < sizeof csd - 1; i++)
-		p[csd_size == 128 ? i : 2 * i] = (unsigned char)csd[i];
-	p += csd_size;
-	if (size == 156 || size == 284) {
-		w[0] = 1; w[1] = 0; w[2] = 0;  /* service pack 1.0, no suite bits */
-		memcpy(p, w, sizeof w);
-		p[6] = 3;                      /* VER_NT_SERVER */
-		p[7] = 0;
-	}
+	memset(p, 0, 128);
+	memcpy(p, csd, sizeof csd);
+	p += 128;
+	w[0] = 1; w[1] = 0; w[2] = 0;  /* service pack 1.0, no suite bits */
+	memcpy(p, w, sizeof w);
+	p[6] = 3;                      /* VER_NT_SERVER */
+	p[7] = 0;
 	return 1;
 }
 

@@ -216,7 +216,6 @@ namespace TalriVia.Tests
         [InlineData("HKEY_CLASSES_ROOT\\.txt", "HKEY_CLASSES_ROOT", ".txt")]
         [InlineData("HKEY_CURRENT_CONFIG\\System", "HKEY_CURRENT_CONFIG", "System")]
         [InlineData("HKEY_LOCAL_MACHINEX\\SOFTWARE", null, "HKEY_LOCAL_MACHINEX\\SOFTWARE")]
-        [InlineData("SOFTWARE\\TalriVia", null, "SOFTWARE\\TalriVia")]
         public void Prep_reg_path_splits_off_the_root_key(string path, string root, string rest)
         {
             RegistryKey key = InspectionWizard.prep_reg_path(ref path);

@@ -62,10 +62,10 @@ namespace TalriVia.Tests
         }
 
         /// <summary>
-        /// Main's steps up to load_configs(ok_to_set_defaults). wizard_status goes into the program
+        /// Main's steps up to load_configs(true). wizard_status goes into the program
         /// settings file; fresh_driver starts the driver stand-in with no settings.
         /// </summary>
-        public static void start(string wizard_status = "", bool fresh_driver = true, bool ok_to_set_defaults = true)
+        public static void start(string wizard_status = "", bool fresh_driver = true)
         {
             if (Program.strings.Count == 0)
             {
@@ -85,7 +85,7 @@ namespace TalriVia.Tests
             {
                 Program.cas_instance = CASFAX.Open(0U, String.Empty, 0U);
             }
-            Program.load_configs(ok_to_set_defaults);
+            Program.load_configs(true);
         }
     }
 }

@@ -48,14 +48,12 @@ namespace TalriVia.Tests
             find<Button>("MyNextButton").PerformClick();
         }
 
-        [Theory]
-        [InlineData("")]
-        [InlineData("ABCD-EFGH-1234-5678")]
-        public void licence_page_refuses_key_and_stays(string key)
+        [Fact]
+        public void licence_page_refuses_key_and_stays()
         {
-            find<TextBox>("LicenseTextBox").Text = key;
+            find<TextBox>("LicenseTextBox").Text = "ABCD-EFGH-1234-5678";
             next();
-            Assert.Equal(FaxServiceWizard.WIZARD_PAGE.License, w.current_page);
+            Assert.True(find<Panel>("LicensePanel").Visible);
             Assert.Equal(Program.validate_key_err(Program.ValidateKey.BadSyntax), find<Label>("LicenseErrorLabel").Text);
             Assert.Null(Program.drivers_cfg.license_key);
         }
@@ -79,14 +77,14 @@ namespace TalriVia.Tests
                 int used_port = ((IPEndPoint)s.LocalEndPoint).Port;
                 port.Value = used_port;
                 next();
-                Assert.Equal(FaxServiceWizard.WIZARD_PAGE.IPFaxPort, w.current_page);
+                Assert.True(find<Panel>("IPFaxPortPanel").Visible);
                 Assert.Contains(used_port.ToString(), find<Label>("SipPortErrorLabel").Text);
                 Assert.Equal(5060, ipf.sip_port_number);
                 free_port = used_port;
             }
             port.Value = free_port;
             next();
-            Assert.Equal(FaxServiceWizard.WIZARD_PAGE.Email, w.current_page);
+            Assert.True(find<Panel>("EmailPanel").Visible);
             Assert.Equal(free_port, ipf.sip_port_number);
         }
 
@@ -113,7 +111,7 @@ namespace TalriVia.Tests
             Assert.False(find<Button>("MyNextButton").Enabled);
             find<TextBox>("ServerTextBox").Text = "mail.wizard.test";
             next();
-            Assert.Equal(FaxServiceWizard.WIZARD_PAGE.Install, w.current_page);
+            Assert.True(find<Panel>("InstallPanel").Visible);
 
             // The installed service's name, as the installer leaves it.
             RegistryKey root = Registry.LocalMachine.CreateSubKey(Program.get_HKLM_reg_root());

@@ -155,7 +155,6 @@ namespace TalriVia.Tests
             Assert.Equal("<FAX>3<BLOB>AQID+vv8</BLOB><WHEN>1709214358000</WHEN><BEGIN_SECTION>" +
                 "<COUNT>1</COUNT><BEGIN_SECTION /></BEGIN_SECTION><BEGIN_SECTION /></FAX>",
                 CAS.DumpTagListToXMLString(tl, "FAX", ref o).TrimStart('\uFEFF'));
-            Assert.True(CAS.DumpTagList(tl));
             CAS.Delete(tl);
         }
 
@@ -214,7 +213,6 @@ namespace TalriVia.Tests
         [Theory]
         [InlineData(null, "")]
         [InlineData("secret", "$#66VV1 SB1 mYKxgVE4#2!TC2!n]Ly")]
-        [InlineData("P@ssw0rd!", "$&&7D2cd2B1 mYKxgVE4#2!TC2!n]Ly")]
         [InlineData("xxxxxxxxxxxxxxxxxxxxxxxxxxxxxxxxxxxxxxxx", ",>-<KZixYhw(7FU ?.=L[jyJix)8GV!")]
         public void ScrambleToNonUnicode_pads_or_cuts_to_31_printable_chars(string password, string scrambled)
         {

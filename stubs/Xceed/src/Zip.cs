@@ -24,7 +24,6 @@ namespace Xceed.Zip
         private AbstractFile zip_file;
         private Stream zip_stream;
         private SysZip.ZipArchive archive;
-        private int update_depth;
 
         public ZipArchive(AbstractFile zipFile)
         {
@@ -33,13 +32,16 @@ namespace Xceed.Zip
 
         public void BeginUpdate()
         {
-            open();
-            update_depth++;
+            if (archive == null)
+            {
+                zip_stream = zip_file.OpenReadWrite();
+                archive = new SysZip.ZipArchive(zip_stream, SysZip.ZipArchiveMode.Update);
+            }
         }
 
         public void EndUpdate()
         {
-            if (update_depth > 0 && --update_depth == 0 && archive != null)
+            if (archive != null)
             {
                 archive.Dispose();
                 zip_stream.Close();
@@ -69,15 +71,6 @@ namespace Xceed.Zip
                 old_entry.Delete();
             }
             return new ZippedFile(archive.CreateEntry(entry_name));
-        }
-
-        private void open()
-        {
-            if (archive == null)
-            {
-                zip_stream = zip_file.OpenReadWrite();
-                archive = new SysZip.ZipArchive(zip_stream, SysZip.ZipArchiveMode.Update);
-            }
         }
     }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Xml;
 
@@ -144,7 +143,7 @@ namespace TalriVia
                 }
 
                 int pid;
-                if (!Int32.TryParse(XmlDoc.GetElementText(root, "ProcessId"), out pid) || !is_process_alive(pid))
+                if (!Int32.TryParse(XmlDoc.GetElementText(root, "ProcessId"), out pid) || !LOADER_CLIENT.is_process_alive(pid))
                 {
                     continue;
                 }
@@ -154,21 +153,6 @@ namespace TalriVia
                 }
             }
             return null;
-        }
-
-        private static bool is_process_alive(int pid)
-        {
-            try
-            {
-                using (Process p = Process.GetProcessById(pid))
-                {
-                    return !p.HasExited;
-                }
-            }
-            catch
-            {
-                return false;
-            }
         }
     }
 }

@@ -183,8 +183,16 @@ namespace TalriVia
             int id;
             if (state == null || state.InnerText != "Loaded" || pid == null || !Int32.TryParse(pid.InnerText, out id))
                 return false;
+            return is_process_alive(id);
+        }
+
+        /// <summary>
+        /// Whether the process that wrote a state log (its ProcessId) still runs.
+        /// </summary>
+        public static bool is_process_alive(int pid)
+        {
             try {
-                using (Process p = Process.GetProcessById(id))
+                using (Process p = Process.GetProcessById(pid))
                     return !p.HasExited;
             }
             catch {

@@ -50,6 +50,12 @@ namespace TalriVia
         [DllImport("shell32.dll", CharSet = CharSet.Auto)]
         internal static extern int SHBrowseForFolder([In] BrowseInfo bi);
 
+        /// <summary>
+        /// Frees an item id list that SHBrowseForFolder returned.
+        /// </summary>
+        [DllImport("ole32.dll")]
+        internal static extern void CoTaskMemFree(int pidl);
+
         [DllImport("shell32.dll", CharSet = CharSet.Auto)]
         private static extern bool SHGetPathFromIDList(int pidl, StringBuilder path);
 

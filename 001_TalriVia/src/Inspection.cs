@@ -135,34 +135,36 @@ namespace TalriVia
                     // Note:  It would be faster if I used an EventLogReader,
                     // since it can seek to the last entry, but it's only present on newer systems.
 
-                    EventLog event_log = new EventLog("Application");
-                    int log_entries = event_log.Entries.Count;
-                    // Reads at most 500 entries, newest first. The prefix decrement makes the
-                    // first index Count - 1.
-                    for (int entries_to_read = log_entries > 500 ? 500 : log_entries;
-                        entries_to_read > 0;
-                        entries_to_read--)
+                    using (EventLog event_log = new EventLog("Application"))
                     {
-                        EventLogEntry entry = event_log.Entries[--log_entries];
-                        // The header is written only once. On that first pass entries_to_read
-                        // still equals the total number to be read.
-                        if (sb.Length == 0)
+                        int log_entries = event_log.Entries.Count;
+                        // Reads at most 500 entries, newest first. The prefix decrement makes the
+                        // first index Count - 1.
+                        for (int entries_to_read = log_entries > 500 ? 500 : log_entries;
+                            entries_to_read > 0;
+                            entries_to_read--)
                         {
-                            // Put a header saying where these entries came from
+                            EventLogEntry entry = event_log.Entries[--log_entries];
+                            // The header is written only once. On that first pass entries_to_read
+                            // still equals the total number to be read.
+                            if (sb.Length == 0)
+                            {
+                                // Put a header saying where these entries came from
 
-                            sb.AppendFormat("The last {0} entries from the Application event log on {1} taken {2}",
-                                entries_to_read,
-                                Environment.MachineName,
-                                DateTime.Now.ToString());
+                                sb.AppendFormat("The last {0} entries from the Application event log on {1} taken {2}",
+                                    entries_to_read,
+                                    Environment.MachineName,
+                                    DateTime.Now.ToString());
+                            }
+                            // The mask clears the top two bits of the instance ID, so 0xC0000001 is
+                            // shown as 1.
+                            sb.AppendFormat("\r\n\r\n" + new string('_', 80) + "\r\nType: {0,-14} Source: {1} EventId: {2} Date/Time: {3}\r\n",
+                                entry.EntryType.ToString(),
+                                entry.Source,
+                                (entry.InstanceId & 0x3fffffff).ToString(),
+                                entry.TimeGenerated.ToString());
+                            sb.Append(entry.Message);
                         }
-                        // The mask clears the top two bits of the instance ID, so 0xC0000001 is
-                        // shown as 1.
-                        sb.AppendFormat("\r\n\r\n" + new string('_', 80) + "\r\nType: {0,-14} Source: {1} EventId: {2} Date/Time: {3}\r\n",
-                            entry.EntryType.ToString(),
-                            entry.Source,
-                            (entry.InstanceId & 0x3fffffff).ToString(),
-                            entry.TimeGenerated.ToString());
-                        sb.Append(entry.Message);
                     }
                 }
                 catch
@@ -601,7 +603,7 @@ namespace TalriVia
                     scan_sw.Write("  ");
                     scan_sw.Write(time_str(fi.LastWriteTime));
                     scan_sw.Write(",");
-                    scan_sw.Write(num_str((int)fi.Length, 9, true));
+                    scan_sw.Write(num_str(fi.Length, 9, true));
                     scan_sw.Write(", ");
                     // Files without a version resource show zeros in all four parts.
                     FileVersionInfo fv = FileVersionInfo.GetVersionInfo(fi.FullName);
@@ -734,7 +736,7 @@ namespace TalriVia
         /// Space padding right-aligns the number, so 7 with width 4 gives "   7". Zero padding
         /// gives "07" for width 2.
         /// </summary>
-        private string num_str(int num, int padding, bool space_padding)
+        private string num_str(long num, int padding, bool space_padding)
         {
             if (space_padding)
             {

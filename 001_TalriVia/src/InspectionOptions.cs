@@ -492,6 +492,7 @@ namespace TalriVia
 			if (num > 0)
 			{
 				this.DirList.Items.Add(BROWSE_FOR_FOLDER.GetPathFromPidl(num));
+				BROWSE_FOR_FOLDER.CoTaskMemFree(num);
 			}
 		}
 

@@ -228,7 +228,8 @@ namespace TalriVia
 
     /// <summary>
     /// Field order, sizes and the 128-character inline string must match the native OSVERSIONINFOEX
-    /// layout, or wProductType is read from the wrong offset.
+    /// layout, or wProductType is read from the wrong offset. GetVersionEx is imported with the
+    /// same CharSet, so the entry point it binds expects this size.
     /// </summary>
     [StructLayoutAttribute(LayoutKind.Sequential, CharSet = CharSet.Auto)]
     private struct OSVERSIONINFOEX
@@ -260,7 +261,7 @@ namespace TalriVia
 
 
     [DllImport("kernel32.dll")] private static extern bool IsWow64Process(IntPtr process, ref bool wow64_process);
-    [DllImport("kernel32.dll")] private static extern bool GetVersionEx(ref OSVERSIONINFOEX osVersionInfo);
+    [DllImport("kernel32.dll", CharSet = CharSet.Auto)] private static extern bool GetVersionEx(ref OSVERSIONINFOEX osVersionInfo);
 
 
 
@@ -358,8 +359,10 @@ namespace TalriVia
     {
       try
       {
-        ServiceController sc = new ServiceController(service_name);
-        return sc.Status + "";
+        using (ServiceController sc = new ServiceController(service_name))
+        {
+          return sc.Status + "";
+        }
       }
       catch
       {
@@ -377,25 +380,26 @@ namespace TalriVia
       Exception e = null;
       try
       {
-        ServiceController sc = new ServiceController(service_name);
-
-        // A service starts up really really slowly under the debugger... if the service program
-        // crashes at start then the outer service process hangs around for a long time!
-        if (sc.Status == ServiceControllerStatus.StopPending && wait_for_start_seconds > 0)
+        using (ServiceController sc = new ServiceController(service_name))
         {
-          // A stopping service gets half the wait, rounded down, to reach Stopped: 30 gives 15
-          // seconds, 1 gives 0. A timeout throws and is returned.
-          sc.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, wait_for_start_seconds / 2));
-          // ServiceController caches Status; Refresh re-reads it for the check below.
-          sc.Refresh();
-        }
-
-        if (sc.Status == ServiceControllerStatus.Stopped)
-        {
-          sc.Start();
-          if (wait_for_start_seconds > 0)
+          // A service starts up really really slowly under the debugger... if the service program
+          // crashes at start then the outer service process hangs around for a long time!
+          if (sc.Status == ServiceControllerStatus.StopPending && wait_for_start_seconds > 0)
           {
-            sc.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, wait_for_start_seconds));
+            // A stopping service gets half the wait, rounded down, to reach Stopped: 30 gives 15
+            // seconds, 1 gives 0. A timeout throws and is returned.
+            sc.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, wait_for_start_seconds / 2));
+            // ServiceController caches Status; Refresh re-reads it for the check below.
+            sc.Refresh();
+          }
+
+          if (sc.Status == ServiceControllerStatus.Stopped)
+          {
+            sc.Start();
+            if (wait_for_start_seconds > 0)
+            {
+              sc.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, wait_for_start_seconds));
+            }
           }
         }
       }
@@ -416,26 +420,28 @@ namespace TalriVia
       Exception e = null;
       try
       {
-        ServiceController sc = new ServiceController(service_name);
-        if (sc.Status != ServiceControllerStatus.Stopped)
+        using (ServiceController sc = new ServiceController(service_name))
         {
-          // A starting service first gets half the wait to reach Running, since it may not accept
-          // a stop request while starting.
-          if (sc.Status == ServiceControllerStatus.StartPending && wait_for_stop_seconds > 0)
+          if (sc.Status != ServiceControllerStatus.Stopped)
           {
-            sc.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, wait_for_stop_seconds / 2));
-            sc.Refresh();
-          }
+            // A starting service first gets half the wait to reach Running, since it may not accept
+            // a stop request while starting.
+            if (sc.Status == ServiceControllerStatus.StartPending && wait_for_stop_seconds > 0)
+            {
+              sc.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, wait_for_stop_seconds / 2));
+              sc.Refresh();
+            }
           
-          // Stop is not sent again to a service already stopping.
-          if (sc.Status != ServiceControllerStatus.StopPending)
-          {
-            sc.Stop();
-          }
+            // Stop is not sent again to a service already stopping.
+            if (sc.Status != ServiceControllerStatus.StopPending)
+            {
+              sc.Stop();
+            }
           
-          if (wait_for_stop_seconds > 0)
-          {
-            sc.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, wait_for_stop_seconds));
+            if (wait_for_stop_seconds > 0)
+            {
+              sc.WaitForStatus(ServiceControllerStatus.Stopped, new TimeSpan(0, 0, wait_for_stop_seconds));
+            }
           }
         }
       }

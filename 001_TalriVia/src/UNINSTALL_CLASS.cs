@@ -62,7 +62,14 @@ namespace TalriVia
                 {
                     foreach (string fn in Directory.GetFiles(path, search))
                     {
-                        File.Delete(fn);
+                        // A file that cannot be deleted is left; the others still are.
+                        try
+                        {
+                            File.Delete(fn);
+                        }
+                        catch
+                        {
+                        }
                     }
                 }
             }

@@ -771,7 +771,8 @@ namespace TalriVia
             TestMessageLinkLabel.Enabled = false;
             // Lets the disabled state paint before the send blocks the UI thread.
             Application.DoEvents();
-            if (client_uc.send_test_message())
+            // client_uc exists only in IPFax mode; without it there is nothing to send with.
+            if (client_uc != null && client_uc.send_test_message())
             {
                 MessageBox.Show(this, "The message was submitted successfully.\r\n\r\nPlease verify that the message was delivered.", this.Text, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             }

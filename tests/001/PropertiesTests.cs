@@ -159,6 +159,26 @@ namespace TalriVia.Tests
         }
 
         [Fact]
+        public void space_on_the_test_link_outside_ip_fax_mode_sends_nothing()
+        {
+            Program.setup_mode = SETUP_MODE.Unknown;
+            try
+            {
+                using (FaxProperties fp = new FaxProperties())
+                {
+                    Assert.Empty(fp.Controls.Find("client_uc", true));
+                    typeof(FaxProperties).GetMethod("TestMessageLinkLabel_PreviewKeyDown", BindingFlags.NonPublic | BindingFlags.Instance)
+                        .Invoke(fp, new object[] { null, new PreviewKeyDownEventArgs(Keys.Space) });
+                    Assert.True(find<LinkLabel>(fp, "TestMessageLinkLabel").Enabled);
+                }
+            }
+            finally
+            {
+                Program.setup_mode = SETUP_MODE.IPFax;
+            }
+        }
+
+        [Fact]
         public void test_message_to_a_closed_port_shows_the_error()
         {
             TcpListener l = new TcpListener(IPAddress.Loopback, 0);

@@ -112,7 +112,8 @@ namespace TalriVia
     	public IntPtr load_cas_lib ( string dllname)
         {
             IntPtr instance = LoadLibrary(dllname);
-
+            try
+            {
                 // A zero handle means the library failed to load; then no delegate is bound and
                 // the caller gets zero back, so it must check the result before using any field.
                 if (instance != IntPtr.Zero)
@@ -120,7 +121,7 @@ namespace TalriVia
                     // Each binding passes the GetProcAddress result straight to
                     // GetDelegateForFunctionPointer, so an export missing from the library makes
                     // this method throw part way through, leaving earlier fields set and later
-                    // ones unchanged.
+                    // ones unchanged; the library is then freed before the exception goes on.
                     Open  =  (CAS_Open) Marshal.GetDelegateForFunctionPointer(GetProcAddress(instance, "CAS_Open"), typeof(CAS_Open));
                     Close  =  (CAS_Close) Marshal.GetDelegateForFunctionPointer(GetProcAddress(instance, "CAS_Close"), typeof(CAS_Close));
                     StartUp  =  (CAS_StartUp) Marshal.GetDelegateForFunctionPointer(GetProcAddress(instance, "CAS_StartUp"), typeof(CAS_StartUp));
@@ -155,6 +156,12 @@ namespace TalriVia
                     RemoveSection =  (CAS_RemoveSection) Marshal.GetDelegateForFunctionPointer(GetProcAddress(instance,"CAS_RemoveSection"), typeof(CAS_RemoveSection));
 
                 }
+            }
+            catch
+            {
+                FreeLibrary(instance);
+                throw;
+            }
 
                 // The handle is returned for the caller to keep; it is needed later for
                 // free_cas_lib and get_LESS_USED_api.
@@ -163,7 +170,8 @@ namespace TalriVia
 
         /// <summary>
         /// Lazily binds the rarely used exports on first request. Later calls return the cached
-        /// object whatever handle they pass, so the handle is used only once.
+        /// object whatever handle they pass, so the handle is used only once until free_cas_lib
+        /// drops the cache.
         /// </summary>
         public LESS_USED get_LESS_USED_api( IntPtr dll_instance)
 		{
@@ -180,12 +188,13 @@ namespace TalriVia
 		LESS_USED _less_used;
 
         /// <summary>
-        /// After FreeLibrary every delegate bound from this handle, including a cached LESS_USED,
-        /// points into unloaded code and must not be called.
+        /// After FreeLibrary every delegate bound from this handle points into unloaded code and
+        /// must not be called; the cached LESS_USED is dropped, so a later load binds it anew.
         /// </summary>
         public void free_cas_lib( IntPtr dll_instance)
         {
             FreeLibrary(dll_instance);
+            _less_used = null;
         }
 
         /// <summary>

@@ -201,8 +201,8 @@ namespace TalriVia
 	{
 		// Contains a 64-bit value representing the number of
 		// 100-nanosecond intervals since January 1, 1601.
-		public uint dwHighDateTime;
 		public uint dwLowDateTime;
+		public uint dwHighDateTime;
 	}
 
 	/// <summary>

@@ -789,7 +789,7 @@ public class CAS {
 						else
 						{
 							Win32DateTime.DosDateTimeToFileTime(usDosDate, usDosTime, ref ts.ft);
-							Int64 file_time = (((Int64)(ts.ft.dwLowDateTime)) << 32 | ts.ft.dwHighDateTime); 
+							Int64 file_time = (((Int64)(ts.ft.dwHighDateTime)) << 32 | ts.ft.dwLowDateTime); 
 
 							// convert file time to UNIX time: (j - 116444736000000000) / 10000
 							file_time -= (116444736000000000);

@@ -1,5 +1,5 @@
 // Stand-in for a module of the fax connector (the connector's own modules are not in this
-// repository). The loader (004 LOADER_SERVER) creates it from the <Module> entry of its config,
+// repository). The loader (LOADER_SERVER) creates it from the <Module> entry of its config,
 // calls Load(config file) on its loader thread and Unload() when it unloads.
 using System;
 using System.Xml;

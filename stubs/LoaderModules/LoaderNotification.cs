@@ -1,4 +1,4 @@
-// Example notification plug-in of the loader (004): the loader's NotificationDll setting names this
+// Example notification plug-in of the loader: the loader's NotificationDll setting names this
 // assembly, and SERVICE_LOADER.run_notification_dll calls Run with [NotificationArgs?, "/state=N"]
 // (0 Loaded, 1 Unloaded, 2 LoadFailure, 3 UnloadFailure). It records each call as one line
 // "time: args" in TalriVia.LoaderModules.notifications.txt beside this dll.

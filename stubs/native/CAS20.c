@@ -1,6 +1,6 @@
 /*
  * Stand-in for CAS20.DLL, the native client library of the fax server, which this machine lacks.
- * The wrapper (003_TalriVia, CAS_DLL_LOADER) loads it through the kernel32 stand-in's LoadLibrary
+ * The wrapper (TalriVia.CAS, CAS_DLL_LOADER) loads it through the kernel32 stand-in's LoadLibrary
  * ("CAS20.DLL" -> libCAS20.so) and binds the exports below by name.
  * Taglists are real: ordered tags, each holding a copy of its data. Tags between BEGIN_SECTION and
  * its END_SECTION form a section; CAS_GetTag sees only the tags outside sections, CAS_GetSection

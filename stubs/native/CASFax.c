@@ -1,5 +1,5 @@
 /* Stand-in for CASFax.dll, the fax driver's SDK, under Mono on Linux: the functions the setup
-   tool imports (001_TalriVia/src/CASFAX.cs).
+   tool imports (FaxConnectorForExchangeUMConfig/src/CASFAX.cs).
    - sdkOpen/sdkClose hand out and take back instance numbers (never 0).
    - sdkProcessXML takes and returns BSTRs (4-byte byte length, UTF-16LE, 2-byte 0). The request
      is <ROOT><COMMAND/>...</ROOT>:

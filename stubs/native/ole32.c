@@ -1,4 +1,4 @@
-/* Stand-in for COM initialisation in ole32.dll (CoInitialize / CoUninitialize), called by 001's
+/* Stand-in for COM initialisation in ole32.dll (CoInitialize / CoUninitialize), called by the setup tool's
  * BROWSE_FOR_FOLDER around the folder picker, and CoTaskMemFree, which releases the picker's item
  * id list. There is no COM here and the caller ignores the result: CoInitialize answers S_OK (0),
  * CoUninitialize does nothing. */

@@ -1,5 +1,5 @@
 /* Stand-in for the Windows shell's folder picker in shell32.dll (SHBrowseForFolder and
- * SHGetPathFromIDList), used by 001's BROWSE_FOR_FOLDER. No dialog is shown: the folder "chosen"
+ * SHGetPathFromIDList), used by the setup tool's BROWSE_FOR_FOLDER. No dialog is shown: the folder "chosen"
  * is the one named in the environment variable TALRIVIA_BROWSE_FOLDER; when it is unset or empty
  * the user is taken to have chosen nothing (0). An item id list is a small positive handle into a
  * table of the distinct folders chosen so far. */

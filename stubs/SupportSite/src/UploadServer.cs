@@ -1,4 +1,4 @@
-// Stand-in for the support website that receives the Inspection Wizard's uploads (001's
+// Stand-in for the support website that receives the Inspection Wizard's uploads (the setup tool's
 // Inspection.upload). It listens on 127.0.0.1 only, reads the posted ServerInspection XML,
 // decodes ContentData (base64) and stores the zip under its ServerInspectionFileName, then answers
 // <SupportUploadResponse><StatusNum>0</StatusNum><Status>...</Status></SupportUploadResponse>.

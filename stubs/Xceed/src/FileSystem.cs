@@ -1,5 +1,5 @@
 // Stand-in for Xceed.FileSystem (part of Xceed Zip for .NET, a commercial library): the file
-// members 001's Inspection calls, on disk files and on files inside a zip archive.
+// members the setup tool's Inspection calls, on disk files and on files inside a zip archive.
 using System;
 using System.IO;
 

@@ -1,5 +1,5 @@
 // Stand-in for Xceed.Zip (Xceed Zip for .NET, a commercial library): the ZipArchive and Licenser
-// members 001's Inspection calls, handing on to System.IO.Compression.
+// members the setup tool's Inspection calls, handing on to System.IO.Compression.
 using System;
 using System.IO;
 using Xceed.FileSystem;

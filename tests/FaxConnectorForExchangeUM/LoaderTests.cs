@@ -152,7 +152,7 @@ namespace TalriVia.Tests
             xtt.EndSection();
             Assert.Equal("<Info><Name>a&lt;b</Name><Empty /></Info>", xtt.GetText());
 
-            // 001's inspection upload: sections around base64 written to the same writer
+            // the setup tool's inspection upload: sections around base64 written to the same writer
             StringWriter sw = new StringWriter();
             XmlTextWriter w = new XmlTextWriter(sw);
             XML_TEXT_TAGLIST up = new XML_TEXT_TAGLIST(w);

@@ -8,7 +8,7 @@ namespace TalriVia
     /// <summary>
     /// Writes a list of tags as XML elements: BeginSection opens an element, AddTag writes an element
     /// with text, EndSection closes the last open section. Made with an XmlTextWriter, the tags go to
-    /// that writer (001's inspection upload); made with an Encoding, they go to an own buffer whose
+    /// that writer (the setup tool's inspection upload); made with an Encoding, they go to an own buffer whose
     /// text GetText returns (a null encoding means UTF-8).
     /// </summary>
     public class XML_TEXT_TAGLIST

@@ -10,11 +10,11 @@ using Xunit;
 namespace TalriVia.Tests
 {
     /// <summary>
-    /// 001 tests share Program's statics: put each 001 test class in this collection
+    /// Setup tool tests share Program's statics: put each setup tool test class in this collection
     /// ([Collection(TestSetup.Collection)]) so they run one at a time.
     /// </summary>
     [CollectionDefinition(TestSetup.Collection, DisableParallelization = true)]
-    public class Program001Collection : ICollectionFixture<Program001Collection.Cleanup>
+    public class ProgramStaticsCollection : ICollectionFixture<ProgramStaticsCollection.Cleanup>
     {
         public class Cleanup : IDisposable
         {
@@ -36,7 +36,7 @@ namespace TalriVia.Tests
     /// </summary>
     internal static class TestSetup
     {
-        public const string Collection = "001 Program statics";
+        public const string Collection = "Setup tool Program statics";
 
         public static string bin_dir { get { return Path.GetDirectoryName(typeof(Program).Assembly.Location); } }
         public static string program_xml { get { return Path.ChangeExtension(Application.ExecutablePath, ".xml"); } }

@@ -65,7 +65,7 @@ namespace TalriVia.Tests
             Assert.ThrowsAny<Exception>(() => FB_MSG.read_and_deserialize_msg(rm, "TWO"));
         }
 
-        // The stand-in serves bin/Resources/messages.xml (copied from 001_TalriVia/Resources).
+        // The stand-in serves bin/Resources/messages.xml (copied from FaxConnectorForExchangeUMConfig/Resources).
         [Fact]
         public void get_msg_finds_detailed_text_of_a_send_error()
         {

@@ -68,7 +68,7 @@ namespace fb
 
     /// <summary>
     /// Fills an object's public fields from XML. This is the format of every resource string that
-    /// FB_MSG.deserialize_msg reads, e.g. each value of 001's FaxConnectorForExchangeUM_Strings
+    /// FB_MSG.deserialize_msg reads, e.g. each value of the setup tool's FaxConnectorForExchangeUM_Strings
     /// resources:
     ///
     ///   &lt;FB_XML_RESOURCE_MSG&gt;

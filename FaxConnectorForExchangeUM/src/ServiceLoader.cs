@@ -42,7 +42,7 @@ namespace TalriVia
         internal static LOADER_SERVER ldr_svr = new LOADER_SERVER();
         internal static string notification_dll = "";
         internal static string notification_args = "";
-		internal static int main_thread_stack_kb = 0;
+		internal static int background_thread_stack_size = 0;
 
         // -----------------------
         private System.ComponentModel.Container components;
@@ -132,30 +132,30 @@ namespace TalriVia
                     try {
                         XmlNode xn = xd.DocumentElement;
                         if (xn != null) {
-                            XmlNode xn1;
+                            XmlNode setting_node;
                             XmlNode loader_node = xn.SelectSingleNode("Loader");
                             if (loader_node != null) {
-                                if ((xn1 = loader_node.SelectSingleNode("DebugFile")) != null) {
-                                    if (xn1.InnerText == "1")
+                                if ((setting_node = loader_node.SelectSingleNode("DebugFile")) != null) {
+                                    if (setting_node.InnerText == "1")
                                         write_to_dbg_file = true;
                                 }
-                                if ((xn1 = loader_node.SelectSingleNode("NotificationDll")) != null) {
-                                    if ((SERVICE_LOADER.notification_dll = xn1.InnerText.Trim()) != "") {
+                                if ((setting_node = loader_node.SelectSingleNode("NotificationDll")) != null) {
+                                    if ((SERVICE_LOADER.notification_dll = setting_node.InnerText.Trim()) != "") {
                                         dbg_out("NotificationDll=" + SERVICE_LOADER.notification_dll);
                                     }
                                 }
-                                if ((xn1 = loader_node.SelectSingleNode("NotificationArgs")) != null) {
-                                    if ((SERVICE_LOADER.notification_args = xn1.InnerText.Trim()) != "") {
+                                if ((setting_node = loader_node.SelectSingleNode("NotificationArgs")) != null) {
+                                    if ((SERVICE_LOADER.notification_args = setting_node.InnerText.Trim()) != "") {
                                         dbg_out("NotificationArgs=" + SERVICE_LOADER.notification_args);
                                     }
                                 }
-								if ((xn1 = loader_node.SelectSingleNode("StackKb")) != null) {
-									if(Int32.TryParse(xn1.InnerText, out SERVICE_LOADER.main_thread_stack_kb)) {
+								if ((setting_node = loader_node.SelectSingleNode("StackKb")) != null) {
+									if(Int32.TryParse(setting_node.InnerText, out SERVICE_LOADER.background_thread_stack_size)) {
 										// The configured value is in kilobytes, but the Thread
 										// constructor takes bytes. A failed parse leaves
-										// main_thread_stack_kb at 0 because TryParse writes 0, and
+										// background_thread_stack_size at 0 because TryParse writes 0, and
 										// 0 means the default stack.
-										SERVICE_LOADER.main_thread_stack_kb *= 1024;
+										SERVICE_LOADER.background_thread_stack_size *= 1024;
 									}
 								}
                             }
@@ -414,7 +414,7 @@ namespace TalriVia
                 // A stack size of 0 lets the runtime use the default stack. A configured StackKb
                 // value has already been multiplied by 1024 in Main, so StackKb=512 gives 524288
                 // bytes.
-                background_thread = new Thread(new ThreadStart(loader_background_thread), main_thread_stack_kb);
+                background_thread = new Thread(new ThreadStart(loader_background_thread), background_thread_stack_size);
                 background_thread.Start();
 
                 // wait for startup event to be reset/signalled
@@ -573,14 +573,14 @@ namespace TalriVia
         }
         // -----------------------
         static void SystemEvents_SessionEnding(object sender, Microsoft.Win32.SessionEndingEventArgs e) {
-            string s1 = Path.GetFileNameWithoutExtension(Application.ExecutablePath); 
-            string s2 = e.Reason == Microsoft.Win32.SessionEndReasons.Logoff ? "log off" : "shutdown this computer";
+            string program_name = Path.GetFileNameWithoutExtension(Application.ExecutablePath); 
+            string action_text = e.Reason == Microsoft.Win32.SessionEndReasons.Logoff ? "log off" : "shutdown this computer";
             // The default button is No, so pressing Enter cancels the logoff or shutdown and keeps
             // the loader running.
             if (MessageBox.Show(null,
-                "If you " + s2 + " now " + s1 + " will be unloaded.\r\n\r\n" +
-                "Continue to " + s2 + "?", 
-                 s1,  MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2) == DialogResult.No) {
+                "If you " + action_text + " now " + program_name + " will be unloaded.\r\n\r\n" +
+                "Continue to " + action_text + "?", 
+                 program_name,  MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2) == DialogResult.No) {
                      e.Cancel = true;
             }
             else {

@@ -343,7 +343,7 @@ public class CAS {
 		Int32 Data_length;
 		IntPtr Data_ptr;
 
-		if ((Tag = CAS_dll.GetTag(Tl.m_Tl, TagIndex, Tag, out Data_length, out Data_ptr)) != -1)
+		if ((Tag = CAS_dll.GetTag(Tl.m_Tl, TagIndex, Tag, out Data_length, out Data_ptr)) != CASTAG.UNKNOWN_TAG)
 		{
 			switch (CAS_dll.GetTagDataType(Tag))
 			{
@@ -380,10 +380,10 @@ public class CAS {
 			Win32DateTime.DosDateTimeToFileTime(usDosDate, usDosTime, ref ts.ft) == Win32DateTime.TRUE &&
 			Win32DateTime.FileTimeToSystemTime(ref ts.ft, ref ts.st) == Win32DateTime.TRUE) {
 
-				DateTime dt2 = new DateTime((int)ts.st.wYear, (int)ts.st.wMonth, 
-					(int)ts.st.wDay, (int)ts.st.wHour, (int)ts.st.wMinute, (int)ts.st.wSecond);
+				DateTime date_time = new DateTime(ts.st.wYear, ts.st.wMonth, 
+					ts.st.wDay, ts.st.wHour, ts.st.wMinute, ts.st.wSecond);
 
-				return dt2.ToString("u");
+				return date_time.ToString("u");
 		}
 
     return String.Empty;
@@ -401,7 +401,7 @@ public class CAS {
 		Int32 Data_length;
 		IntPtr Data_ptr;
 
-		if (CAS_dll.GetTag(Tl.m_Tl, TagIndex, Tag, out Data_length, out Data_ptr) != -1)
+		if (CAS_dll.GetTag(Tl.m_Tl, TagIndex, Tag, out Data_length, out Data_ptr) != CASTAG.UNKNOWN_TAG)
 		{
 			byte[] b = new byte[Data_length];
 			Marshal.Copy(Data_ptr, b, 0, Data_length);
@@ -424,7 +424,7 @@ public class CAS {
 	{
 		Int32 Data_length;
 		IntPtr Data_ptr;
-		if (CAS_dll.GetTag(Tl.m_Tl, TagIndex, Tag, out Data_length, out Data_ptr) != -1)
+		if (CAS_dll.GetTag(Tl.m_Tl, TagIndex, Tag, out Data_length, out Data_ptr) != CASTAG.UNKNOWN_TAG)
 		{
 			return read_tag_int(Data_ptr, Data_length);
 		}
@@ -458,7 +458,7 @@ public class CAS {
 	{
 		Int32 Data_length;
 		IntPtr Data_ptr;
-		return CAS_dll.GetTag(Tl.m_Tl, TagIndex, 0, out Data_length, out Data_ptr);
+		return CAS_dll.GetTag(Tl.m_Tl, TagIndex, CASTAG.ANY_TAG, out Data_length, out Data_ptr);
 	}
 
 	public static int GetAnyTag(CASTAGLIST Tl, int TagIndex, out string Value)
@@ -466,7 +466,7 @@ public class CAS {
 		Int32 Data_length;
 		int Tag;
 		IntPtr Data_ptr;
-		if ((Tag = CAS_dll.GetTag(Tl.m_Tl, TagIndex, 0, out Data_length, out Data_ptr)) != -1)
+		if ((Tag = CAS_dll.GetTag(Tl.m_Tl, TagIndex, CASTAG.ANY_TAG, out Data_length, out Data_ptr)) != CASTAG.UNKNOWN_TAG)
 		{
 			switch (CAS_dll.GetTagDataType(Tag))
 			{
@@ -505,7 +505,7 @@ public class CAS {
 	{
 		Int32 Data_length;
 		IntPtr Data_ptr;
-		return (CAS_dll.GetTag(Tl.m_Tl, 0, Tag, out Data_length, out Data_ptr) == -1 ? false : true);
+		return (CAS_dll.GetTag(Tl.m_Tl, 0, Tag, out Data_length, out Data_ptr) == CASTAG.UNKNOWN_TAG ? false : true);
 	}
 
 	public static int GetTagId(string TagName)
@@ -668,7 +668,7 @@ public class CAS {
 		int n=0;
 		int Tag;
 
-		while ((Tag = CAS_dll.GetTag(tl, n, 0, out Data_length, out Data_ptr)) != -1)
+		while ((Tag = CAS_dll.GetTag(tl, n, CASTAG.ANY_TAG, out Data_length, out Data_ptr)) != CASTAG.UNKNOWN_TAG)
 		{
 			CASx_DumpTag(output_str, output_xml, Tag, Data_length, Data_ptr, indent_level, ref options);
 			n++;
@@ -678,7 +678,7 @@ public class CAS {
 		{
 			n=0;
 			IntPtr section;
-			while ((section = CAS_dll.GetSection(tl, n, 0)) != IntPtr.Zero)
+			while ((section = CAS_dll.GetSection(tl, n, CASTAG.ANY_TAG)) != IntPtr.Zero)
 			{
 				CASx_DumpTag(output_str, null, (int)CAS_DefaultTags.CAS_BEGIN_SECTION, 0, IntPtr.Zero, indent_level, ref options);
 				CASx_DumpTagList(output_str, null, section, indent_level + 1, ref options);
@@ -692,7 +692,7 @@ public class CAS {
 		{
 			n=0;
 			IntPtr section;
-			while ((section = CAS_dll.GetSection(tl, n, 0)) != IntPtr.Zero)
+			while ((section = CAS_dll.GetSection(tl, n, CASTAG.ANY_TAG)) != IntPtr.Zero)
 			{
 				output_xml.WriteStartElement("BEGIN_SECTION");
 				CASx_DumpTagList(null, output_xml, section, indent_level + 1, ref options);
@@ -836,13 +836,13 @@ public class CAS {
 					}
 					else
 					{
-						int num = read_tag_int(Data_ptr, Data_length);
-						sb.Append(num.ToString());
+						int value = read_tag_int(Data_ptr, Data_length);
+						sb.Append(value.ToString());
 
 						if (options.no_debug == false)
 						{
 							sb.Append('(');
-							sb.Append(num.ToString("X4"));
+							sb.Append(value.ToString("X4"));
 							sb.Append("h)");
 						}
 					}
@@ -901,7 +901,7 @@ public class CAS {
 		int n = 0;
 		int Tag;
 
-		while ((Tag = CAS_dll.GetTag(tl, n, 0, out Data_length, out Data_ptr)) != -1)
+		while ((Tag = CAS_dll.GetTag(tl, n, CASTAG.ANY_TAG, out Data_length, out Data_ptr)) != CASTAG.UNKNOWN_TAG)
 		{
 			export_binary_tag(bw, Tag, Data_length, Data_ptr);
 			n++;
@@ -909,7 +909,7 @@ public class CAS {
 
 		n=0;
 		IntPtr section;
-		while ((section = CAS_dll.GetSection(tl, n, 0)) != IntPtr.Zero)
+		while ((section = CAS_dll.GetSection(tl, n, CASTAG.ANY_TAG)) != IntPtr.Zero)
 		{
 			export_binary_tag(bw, (int)CAS_DefaultTags.CAS_BEGIN_SECTION, 0, IntPtr.Zero);
 			export_binary_taglist(bw, section);
@@ -1127,7 +1127,7 @@ public class CAS {
 		{
 			Int32 Data_length;
 			IntPtr Data_ptr;
-			if (CAS_dll.GetTag(tl, index, tag, out Data_length, out Data_ptr) == -1)
+			if (CAS_dll.GetTag(tl, index, tag, out Data_length, out Data_ptr) == CASTAG.UNKNOWN_TAG)
 				return false;
 
 			++index;

@@ -24,9 +24,9 @@ namespace TalriVia
         internal extern static bool convert_tiff([MarshalAs(UnmanagedType.LPStr)] StringBuilder s0,
                                              ref UInt32 u0, UInt32 u1);
         #endregion DLL imports
-        public static UInt32 Open(uint mode, string dbg_string, uint dbg_size)
+        public static UInt32 Open(uint mode, string dbg_file, uint dbg_size)
         {
-            return sdkOpen(mode, dbg_string, dbg_size);
+            return sdkOpen(mode, dbg_file, dbg_size);
         }
 
         public static void Close(uint cas_instance)

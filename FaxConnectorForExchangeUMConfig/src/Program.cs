@@ -70,13 +70,13 @@ namespace TalriVia
                     try
                     {
                         string exe_name = Path.GetFileNameWithoutExtension(Application.ExecutablePath);
-                        foreach (Process p1 in Process.GetProcessesByName(exe_name))
+                        foreach (Process process in Process.GetProcessesByName(exe_name))
                         {
                             // The running copy brings the other copy forward rather than itself;
                             // failures are ignored because this copy exits anyway.
-                            if (p1.Id != Process.GetCurrentProcess().Id)
+                            if (process.Id != Process.GetCurrentProcess().Id)
                             {
-                                SetForegroundWindow(p1.MainWindowHandle);
+                                SetForegroundWindow(process.MainWindowHandle);
                             }
                         }
                     }
@@ -409,19 +409,19 @@ namespace TalriVia
                         }
                     }
                     // write the driver config via the CAS-IPFAX driver.
-                    XmlDocument doc1 = new XmlDocument();
-                    XmlDocument doc2 = new XmlDocument();
+                    XmlDocument config_doc = new XmlDocument();
+                    XmlDocument write_cmd_doc = new XmlDocument();
 
-                    doc1.LoadXml(drivers_cfg.OuterXml);
-                    doc2.LoadXml(drivers_cfg.WRITE_CONFIG_SETTINGS_cmd_xml);
+                    config_doc.LoadXml(drivers_cfg.OuterXml);
+                    write_cmd_doc.LoadXml(drivers_cfg.WRITE_CONFIG_SETTINGS_cmd_xml);
 
                     // The write command's first element is put at the start of the driver config
                     // so the driver gets one document holding both command and settings.
-                    doc1.DocumentElement.InsertBefore(doc1.ImportNode(doc2.DocumentElement.FirstChild, true)
-                                                , doc1.DocumentElement.FirstChild);
+                    config_doc.DocumentElement.InsertBefore(config_doc.ImportNode(write_cmd_doc.DocumentElement.FirstChild, true)
+                                                , config_doc.DocumentElement.FirstChild);
                     // Throws when the driver reports a non-zero status, so umfu.save is skipped
                     // after a failed write.
-                    CASFAX.ProcessCMD(doc1.OuterXml);
+                    CASFAX.ProcessCMD(config_doc.OuterXml);
                 }
                 umfu.save();
             }
@@ -433,10 +433,10 @@ namespace TalriVia
         }
         #endregion xml configuration file load & save
 
-        private static string ipf_name(int num)
+        private static string ipf_name(int port_number)
         {
             // Port names use four padded digits; for example 7 gives IPF_PORT_0007.
-            return string.Format("IPF_PORT_{0:0000}", num);
+            return string.Format("IPF_PORT_{0:0000}", port_number);
         }
 
         #region registry utilities

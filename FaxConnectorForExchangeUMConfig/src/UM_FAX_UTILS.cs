@@ -96,7 +96,7 @@ namespace TalriVia
       osVersionInfo.dwOSVersionInfoSize = System.Runtime.InteropServices.Marshal.SizeOf(typeof(OSVERSIONINFOEX));
       GetVersionEx(ref osVersionInfo);
       // Domain controllers (2) and servers (3) both count as server OS.
-      cfg_server_os = (osVersionInfo.wProductType != (byte)1 /* workstation */);
+      cfg_server_os = (osVersionInfo.wProductType != VER_NT_WORKSTATION);
 
       if (cfg_vfr_node != null)
       {

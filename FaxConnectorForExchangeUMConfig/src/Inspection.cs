@@ -287,7 +287,7 @@ namespace TalriVia
                         // One progress step per quarter of the file. For example, with 100000
                         // bytes and 32768-byte chunks the steps fall at 67232, 34464, 1696 and 0
                         // bytes remaining, which gives four steps.
-                        int increment_point = (int)(n / 4);
+                        int increment_point = n / 4;
                         int next_increment_point = n - increment_point;
 
                         while (n > 0)
@@ -709,7 +709,7 @@ namespace TalriVia
                     sf.LastWriteDateTime = File.GetLastWriteTime(file_name);
                 }
 
-                Stream i = sf.OpenWrite(true);
+                Stream entry_stream = sf.OpenWrite(true);
 
                 if (file_copy_buffer == null)
                 {
@@ -718,9 +718,9 @@ namespace TalriVia
                 int n;
                 while ((n = file_as_stream.Read(file_copy_buffer, 0, file_copy_buffer.Length)) > 0)
                 {
-                    i.Write(file_copy_buffer, 0, n);
+                    entry_stream.Write(file_copy_buffer, 0, n);
                 }
-                i.Close();
+                entry_stream.Close();
                 if (clear_readonly)
                 {
                     sf.Attributes |= FileAttributes.ReadOnly;

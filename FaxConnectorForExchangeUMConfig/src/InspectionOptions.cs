@@ -424,10 +424,9 @@ namespace TalriVia
 			openFileDialog.Multiselect = true;
 			if (openFileDialog.ShowDialog() == DialogResult.OK)
 			{
-				string[] fileNames = openFileDialog.FileNames;
-				foreach (string text in fileNames)
+				foreach (string file_name in openFileDialog.FileNames)
 				{
-					this.FileList.Items.Add(text);
+					this.FileList.Items.Add(file_name);
 				}
 			}
 		}
@@ -477,57 +476,57 @@ namespace TalriVia
 		{
 			BrowseInfo browseInfo = new BrowseInfo();
 			browseInfo.hWndOwner = base.Handle.ToInt32();
-			IntPtr intPtr = Marshal.StringToHGlobalAuto("Select a folder to exported");
-			browseInfo.lpszTitle = intPtr.ToInt32();
+			IntPtr title_ptr = Marshal.StringToHGlobalAuto("Select a folder to exported");
+			browseInfo.lpszTitle = title_ptr.ToInt32();
 			browseInfo.ulFlags = BrowseInfoFlags.BIF_RETURNONLYFSDIRS | BrowseInfoFlags.BIF_DONTGOBELOWDOMAIN | BrowseInfoFlags.BIF_NEWDIALOGSTYLE | BrowseInfoFlags.BIF_NONEWFOLDERBUTTON;
 			// The shell folder dialog needs COM set up on this thread, so it is started just
 			// before the call and shut down right after it.
 			BROWSE_FOR_FOLDER.CoInitialize(0u);
-			int num = BROWSE_FOR_FOLDER.SHBrowseForFolder(browseInfo);
+			int pidl = BROWSE_FOR_FOLDER.SHBrowseForFolder(browseInfo);
 			BROWSE_FOR_FOLDER.CoUninitialize();
 			// The title string is freed only after the dialog has closed, because browseInfo holds
 			// a pointer to it for as long as the dialog is open.
-			Marshal.FreeHGlobal(intPtr);
+			Marshal.FreeHGlobal(title_ptr);
 			// A zero result means the user chose no folder, so nothing is added.
-			if (num > 0)
+			if (pidl > 0)
 			{
-				this.DirList.Items.Add(BROWSE_FOR_FOLDER.GetPathFromPidl(num));
-				BROWSE_FOR_FOLDER.CoTaskMemFree(num);
+				this.DirList.Items.Add(BROWSE_FOR_FOLDER.GetPathFromPidl(pidl));
+				BROWSE_FOR_FOLDER.CoTaskMemFree(pidl);
 			}
 		}
 
 		private void RegAddButton_Click(object sender, EventArgs earg)
 		{
-			string text = this.KeyTextBox.Text.Trim();
-			if (text.Length == 0)
+			string key = this.KeyTextBox.Text.Trim();
+			if (key.Length == 0)
 			{
 				MessageBox.Show(this, "Enter a new key in the input field then select Add", "Inspection Wizard", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 			}
 			else
 			{
-				string text2 = text;
+				string reg_path = key;
 				// A copy goes in by ref so the text kept in the list stays exactly as typed. A
 				// null result means the key is not under a standard root key.
-				if (InspectionWizard.prep_reg_path(ref text2) == null)
+				if (InspectionWizard.prep_reg_path(ref reg_path) == null)
 				{
 					MessageBox.Show(this, "The key must begin with one of the standard root keys:\r\n\r\n  HKEY_LOCAL_MACHINE\r\n  HKEY_CURRENT_USER\r\n  HKEY_CLASSES_ROOT\r\n  HKEY_USERS\r\n  HKEY_CURRENT_CONFIG", "Inspection Wizard", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				}
 				else
 				{
-					bool flag = false;
+					bool already_listed = false;
 					foreach (ListViewItem item in this.RegList.Items)
 					{
 						// Keys are compared without regard to case. A duplicate is not added, but
 						// the input is still cleared.
-						if (string.Compare(item.Text, text, true) == 0)
+						if (string.Compare(item.Text, key, true) == 0)
 						{
-							flag = true;
+							already_listed = true;
 							break;
 						}
 					}
-					if (!flag)
+					if (!already_listed)
 					{
-						this.RegList.Items.Add(text);
+						this.RegList.Items.Add(key);
 					}
 					// The selection handler fills the text box only when an item is selected, so
 					// clearing the selection here keeps the text box empty.

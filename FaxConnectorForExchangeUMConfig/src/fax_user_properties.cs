@@ -75,13 +75,13 @@ namespace TalriVia
                 XmlNode keyNode = CreateRegistryKey(driverNode, portName);
                 if (fht == FaxHardwareTypes.IP_FAX)
                 {
-                    string pn = GetRegistryValue(driverNode, "sip_proxy_user_name");
+                    string userName = GetRegistryValue(driverNode, "sip_proxy_user_name");
                     // A set SIP user name wins. Otherwise the last four characters of the port
                     // name are used, so "port1234" gives "1234". A name shorter than four
                     // characters with no user name stores the empty or null user name.
-                    if (!string.IsNullOrEmpty(pn) || portName.Length < 4)
+                    if (!string.IsNullOrEmpty(userName) || portName.Length < 4)
                     {
-                        SetRegistryStr(keyNode, "phone_number", pn);
+                        SetRegistryStr(keyNode, "phone_number", userName);
                     }
                     else // create phone number from port name
                     {
@@ -103,29 +103,29 @@ namespace TalriVia
             // The order list always lives on the IcanFax driver node, whichever driver owns the
             // port.
             XmlNode driverNode = GetDriverNode(FaxHardwareTypes.IcanFax);
-            string str = GetRegistryValue(driverNode, "order");
-            if (null == str)
-                str = string.Empty;
+            string order = GetRegistryValue(driverNode, "order");
+            if (null == order)
+                order = string.Empty;
             if (add)
             {
                 // "order" is a comma-separated list of port names. Adding never repeats a name.
-                if (str == string.Empty)
-                    str = PortName;
-                else if (new List<string>(str.Split(',')).Contains(PortName) == false)
-                    str += ",".ToString() + PortName;
+                if (order == string.Empty)
+                    order = PortName;
+                else if (new List<string>(order.Split(',')).Contains(PortName) == false)
+                    order += "," + PortName;
             }
             else
             {
-                if (str != string.Empty)
+                if (order != string.Empty)
                 {
-                    List<string> l = new List<string>(str.Split(','));
+                    List<string> names = new List<string>(order.Split(','));
                     // List.Remove drops only the first match. If every name is removed, "order"
                     // ends up empty.
-                    l.Remove(PortName);
-                    str = string.Join(",", l.ToArray());
+                    names.Remove(PortName);
+                    order = string.Join(",", names.ToArray());
                 }
             }
-            UpdateOrderedPortList(GetDriverNode(FaxHardwareTypes.IcanFax), str);
+            UpdateOrderedPortList(GetDriverNode(FaxHardwareTypes.IcanFax), order);
         }
 
         public void UpdateOrderedPortList(XmlNode icanFaxNode, string order)
@@ -136,34 +136,34 @@ namespace TalriVia
         public bool RemoveFaxPort(XmlNode driverNode, XmlNode icanFaxNode, string portName)
         {
             XmlNode n;
-            bool b = false;
+            bool removed = false;
             if ((n = GetPortNode(icanFaxNode, portName)) != null)
             {
                 n.ParentNode.RemoveChild(n);
-                b = true;
+                removed = true;
             }
             if ((n = GetPortNode(driverNode, portName)) != null)
             {
                 n.ParentNode.RemoveChild(n);
-                b = true;
+                removed = true;
             }
             // The order list is updated only if a key was removed from at least one of the two
             // nodes.
-            if (b)
+            if (removed)
             {
                 AddRemovePortOrder(portName, false);
             }
-            return b;
+            return removed;
         }
 
         public int GetPortCount(XmlNode driverNode)
         {
-            int iNum = 0;
+            int count = 0;
             if (driverNode != null)
             {
-                iNum = driverNode.SelectNodes("KEY").Count;
+                count = driverNode.SelectNodes("KEY").Count;
             }
-            return iNum;
+            return count;
         }
 
 
@@ -802,7 +802,7 @@ namespace TalriVia
 	    {
             // CALLOUTS is a struct, so this stores a copy of the caller's value.
             this.callouts = callouts;
-            fsu = Program.umfu;
+            umfu = Program.umfu;
             this.getNextAction = this;
             this.StartPosition = FormStartPosition.CenterParent;
   	    }
@@ -825,7 +825,7 @@ namespace TalriVia
                             Exception e;
                             // The service helpers return their failure instead of throwing it.
                             // Rethrowing sends every step's failure to the single catch below.
-                            if (null != (e = fsu.stop_service(Program.get_service_name(), 45)))
+                            if (null != (e = umfu.stop_service(Program.get_service_name(), 45)))
                             {
                                 throw e;
                             }
@@ -844,7 +844,7 @@ namespace TalriVia
                     case 3:    // start service
                         {
                             Exception e;
-                            if (null != (e = fsu.start_service(Program.get_service_name(), 45)))
+                            if (null != (e = umfu.start_service(Program.get_service_name(), 45)))
                             {
                                 throw e;
                             }
@@ -866,7 +866,7 @@ namespace TalriVia
             return s;
         }
         private CALLOUTS callouts;
-        private UM_FAX_UTILS fsu;
+        private UM_FAX_UTILS umfu;
     }
 
 
